@@ -1,0 +1,66 @@
+using Microsoft.AspNetCore.Mvc;
+using Procurement.EntityFrameworkCore.SqlRepositories;
+using Procurement.Enums;
+using Procurement.Helpers;
+using Procurement.ViewModel;
+using System;
+using System.Data.SqlClient;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Volo.Abp.AspNetCore.Mvc;
+
+namespace Procurement.Controllers
+{
+    /// <summary>
+    /// 标记工序加工
+    /// </summary>
+    [Produces("application/json")]
+    [Route("api/wms/[controller]")]
+    public class ProcessingByOtherOpController : AbpController
+    {
+        private readonly ISqlRepository _repository;
+        public ProcessingByOtherOpController(ISqlRepository sqlRepository)
+        {
+            _repository = sqlRepository;
+        }
+
+        /// <summary>
+        /// 标记工序加工
+        /// </summary>
+        [HttpPost]
+        public async Task<IActionResult> Post([FromBody] JsonElement jsonElement)
+        {
+            if (jsonElement.ValueKind == JsonValueKind.Undefined || jsonElement.ValueKind == JsonValueKind.Null)
+            {
+                return BadRequest();
+            }
+
+            ResultCode code = ResultCode.Success_4;
+            ResultCode subCode = ResultCode.Success_4;
+            string subMsg = "";
+
+            try
+            {
+                string proc = $"pr_WMS_SaveProcessingByOtherOp";
+                SqlParameter[] sqlParams = SqlHelper.CreateSqlParameters(jsonElement);
+                var resultData = await _repository.GetResultByProcAsync(proc, sqlParams);
+                subMsg = resultData.Item2;
+                if (resultData.Item1)
+                {
+                    code = ResultCode.Success_1;
+                    subCode = ResultCode.Success_1;
+                }
+            }
+            catch (Exception ex)
+            {
+                subMsg = ex.Message;
+                code = ResultCode.Success_4;
+                subCode = ResultCode.Success_4;
+            }
+
+            ResultViewModel result = ResultHelper.CreateResult(code, null, subCode, subMsg);
+            return Ok(result);
+
+        }
+    }
+}
