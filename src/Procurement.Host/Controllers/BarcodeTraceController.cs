@@ -4,7 +4,6 @@ using Procurement.EntityFrameworkCore.SqlRepositories;
 using Procurement.Helpers;
 using Volo.Abp.AspNetCore.Mvc;
 using System.Threading.Tasks;
-using Procurement.Header;
 using Procurement.ViewModel;
 using System.Data.SqlClient;
 using System;

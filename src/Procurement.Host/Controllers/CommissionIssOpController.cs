@@ -6,7 +6,6 @@ using Volo.Abp.AspNetCore.Mvc;
 using System.Threading.Tasks;
 using System.Data.SqlClient;
 using System.Text.Json;
-using Procurement.Header;
 using Procurement.ViewModel;
 using System;
 

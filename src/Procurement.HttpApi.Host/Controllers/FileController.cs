@@ -31,11 +31,11 @@ namespace Procurement.Controllers
             string subMsg = "";
             var contentRootPath = _hostEnvironment.ContentRootPath;
             var fileName = "version.txt";
-			var filePath = contentRootPath + "\\release\\" + app + "\\" + fileName;
+			var filePath = Path.Combine(contentRootPath, "release", app, fileName);
             var version = "1.0.0";
 			try
 			{
-                if (IsUnderFolder(contentRootPath + "\\release\\", filePath) && System.IO.File.Exists(filePath))
+                if (IsUnderFolder(Path.Combine(contentRootPath, "release") + Path.DirectorySeparatorChar, filePath) && System.IO.File.Exists(filePath))
                 {
                     version = await System.IO.File.ReadAllTextAsync(filePath);
                     code = Enums.ResultCode.Success;
@@ -56,8 +56,8 @@ namespace Procurement.Controllers
         {
             var contentRootPath = _hostEnvironment.ContentRootPath;
             var fileName = $"app-{app}-release.apk";
-            var filePath = contentRootPath + "\\release\\" + app + "\\" + fileName;
-            if (!IsUnderFolder(contentRootPath + "\\release\\", filePath))
+            var filePath = Path.Combine(contentRootPath, "release", app, fileName);
+            if (!IsUnderFolder(Path.Combine(contentRootPath, "release") + Path.DirectorySeparatorChar, filePath))
             {
                 throw new FileNotFoundException("File not found.", fileName);
             }
