@@ -8,3 +8,5 @@ builder.Services.AddScoped<ISqlRepository, SqlRepository>();
 var app = builder.Build();
 app.MapControllers();
 app.Run();
+
+public partial class Program { }
