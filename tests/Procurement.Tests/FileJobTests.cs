@@ -24,12 +24,13 @@ namespace Procurement.Tests
         }
 
         [Fact]
-        public async Task Version_answers_the_release_version_or_1_0_0_with_code_500()
+        public async Task Version_answers_the_release_version_with_code_200_or_1_0_0_with_code_500()
         {
             var client = _app.CreateClient();
 
             var (_, found) = await Database.Send(client, "GET /api/File/version?app=sfm");
             Assert.Equal(200, found.GetProperty("code").GetInt32());
+            Assert.Equal(200, found.GetProperty("subCode").GetInt32());
             Assert.Equal("2.1.0", found.GetProperty("data").GetString());
             var (_, missing) = await Database.Send(client, "GET /api/File/version?app=none");
             Assert.Equal(500, missing.GetProperty("code").GetInt32());

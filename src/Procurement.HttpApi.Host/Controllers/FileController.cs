@@ -39,6 +39,7 @@ namespace Procurement.Controllers
                 {
                     version = await System.IO.File.ReadAllTextAsync(filePath);
                     code = Enums.ResultCode.Success;
+                    subCode = Enums.ResultCode.Success;
                 }
 			}
 			catch (Exception)
