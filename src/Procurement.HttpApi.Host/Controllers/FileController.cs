@@ -74,7 +74,7 @@ namespace Procurement.Controllers
         {
             var fullBase = Path.GetFullPath(baseFolder);
             var fullPath = Path.GetFullPath(path);
-            return fullPath.StartsWith(fullBase, StringComparison.OrdinalIgnoreCase);
+            return fullPath.StartsWith(fullBase, StringComparison.Ordinal);
         }
 
     }
