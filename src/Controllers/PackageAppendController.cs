@@ -35,8 +35,8 @@ namespace Procurement.Controllers
                 return BadRequest();
             }
 
-            ResultCode code = ResultCode.Success_1;
-            ResultCode subCode = ResultCode.Success_1;
+            ResultCode code = ResultCode.Success;
+            ResultCode subCode = ResultCode.Success;
             string subMsg = "";
             dynamic items = null;
 
@@ -49,8 +49,8 @@ namespace Procurement.Controllers
             catch (Exception ex)
             {
                 subMsg = ex.Message;
-                code = ResultCode.Success_4;
-                subCode = ResultCode.Success_4;
+                code = ResultCode.BadRequest;
+                subCode = ResultCode.BadRequest;
             }
 
             ResultViewModel result = ResultHelper.CreateResult(code, items, subCode, subMsg);

@@ -35,8 +35,8 @@ namespace Procurement.Controllers
                 return BadRequest();
             }
 
-            ResultCode code = ResultCode.Success_4;
-            ResultCode subCode = ResultCode.Success_4;
+            ResultCode code = ResultCode.BadRequest;
+            ResultCode subCode = ResultCode.BadRequest;
             string subMsg = "";
 
             try
@@ -47,15 +47,15 @@ namespace Procurement.Controllers
                 subMsg = resultData.Item2;
                 if (resultData.Item1)
                 {
-                    code = ResultCode.Success_1;
-                    subCode = ResultCode.Success_1;
+                    code = ResultCode.Success;
+                    subCode = ResultCode.Success;
                 }
             }
             catch (Exception ex)
             {
                 subMsg = ex.Message;
-                code = ResultCode.Success_4;
-                subCode = ResultCode.Success_4;
+                code = ResultCode.BadRequest;
+                subCode = ResultCode.BadRequest;
             }
 
             ResultViewModel result = ResultHelper.CreateResult(code, null, subCode, subMsg);

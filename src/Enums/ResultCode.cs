@@ -4,11 +4,9 @@ namespace Procurement.Enums
     {
         Ok = 200,
         Success = 200,
-        Success_1 = 200,
         BadRequest = 400,
         Fail = 400,
         CallFailure = 400,
-        Success_4 = 400,
         Error = 500,
         SystemError = 500,
         ServeError = 500
