@@ -42,7 +42,7 @@ namespace Procurement.Controllers
 
             try
             {
-                string proc = $"pr_WMS_SavePackageAppend";
+                string proc = "pr_WMS_SavePackageAppend";
                 SqlParameter[] sqlParams = SqlHelper.CreateSqlParameters(jsonElement);
                 items = await _repository.GetListByProcAsync(proc, sqlParams);
             }

@@ -41,7 +41,7 @@ namespace Procurement.Controllers
 
             try
             {
-                string proc = $"pr_WMS_SavePrepareGoods";
+                string proc = "pr_WMS_SavePrepareGoods";
                 SqlParameter[] sqlParams = SqlHelper.CreateSqlParameters(jsonElement);
                 var resultData = await _repository.GetResultByProcAsync(proc, sqlParams);
                 subMsg = resultData.Item2;

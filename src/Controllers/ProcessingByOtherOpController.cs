@@ -41,7 +41,7 @@ namespace Procurement.Controllers
 
             try
             {
-                string proc = $"pr_WMS_SaveProcessingByOtherOp";
+                string proc = "pr_WMS_SaveProcessingByOtherOp";
                 SqlParameter[] sqlParams = SqlHelper.CreateSqlParameters(jsonElement);
                 var resultData = await _repository.GetResultByProcAsync(proc, sqlParams);
                 subMsg = resultData.Item2;
